@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using cz.belletix.db;
-using tools;
 
 using Microsoft.Web.Services3.Security.Tokens;
 

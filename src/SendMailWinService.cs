@@ -4,7 +4,6 @@ using System.Threading;
 using System.ServiceProcess;
 
 using cz.belletix.db;
-using tools;
 
 using NORSATIX.Isor.SendMail.WinService.Properties;
 
