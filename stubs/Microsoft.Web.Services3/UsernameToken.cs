@@ -7,17 +7,18 @@ namespace Microsoft.Web.Services3.Security.Tokens
 		SendPlainText
 	}
 
+	/// <summary>
+	/// The password always goes as plain text (SendPlainText, the one option that is used).
+	/// </summary>
 	public class UsernameToken
 	{
 		public string Username { get; private set; }
 		public string Password { get; private set; }
-		public PasswordOption PasswordOption { get; private set; }
 
 		public UsernameToken(string aUsername, string aPassword, PasswordOption aPasswordOption)
 		{
 			Username = aUsername;
 			Password = aPassword;
-			PasswordOption = aPasswordOption;
 		}
 	}
 }
