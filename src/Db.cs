@@ -62,8 +62,8 @@ namespace NORSATIX.Isor.SendMail.WinService
 				PC.AddLong("ID", idMail);
 				DB_ESSRCB.FillDataTable(DTMailTo, s, PC);
 				
-				// A mail with no MAILTO rows is skipped but stays stamped READ, so it comes back
-				// after the delay without its attempt count growing.
+				// A mail with no MAILTO rows is not sent; it is recorded as a failed attempt, so its
+				// attempt count grows and it stops coming back once the limit is reached.
 				if (DTMailTo.Rows.Count > 0)
 				{
 					// vytvori email
@@ -83,6 +83,15 @@ namespace NORSATIX.Isor.SendMail.WinService
 					mail.MailTo = mailTos.ToArray();
 					
 					mails.Add(mail);
+				}
+				else
+				{
+					Mail mail = new Mail();
+					mail.IdMail = idMail;
+					mail.SendDate = DateTime.Now;
+					mail.Exception = "Mail has no recipients (MAIL_MAILTO).";
+					mail.Status = "ERROR";
+					SaveMailSend(DB_ESSRCB, mail);
 				}
 			}
 

@@ -41,7 +41,7 @@ namespace NORSATIX.Isor.SendMail.WinService.Tests
 		}
 
 		[Fact]
-		public void GetMails_StampsEachPickedMailReadAndLeavesOutMailsWithoutRecipients()
+		public void GetMails_StampsEachPickedMailReadAndRecordsMailsWithoutRecipientsAsFailed()
 		{
 			mQueue.AddMail(201, DateTime.Now.AddMinutes(-2), "a@example.com", "b@example.com");
 			mQueue.AddMail(202, DateTime.Now.AddMinutes(-1));
@@ -52,13 +52,14 @@ namespace NORSATIX.Isor.SendMail.WinService.Tests
 			Assert.Equal("Subject 201", mails[0].Subject);
 			Assert.Equal("Message 201", mails[0].Message);
 			Assert.Equal(new[] { "a@example.com", "b@example.com" }, mails[0].MailTo.OrderBy(t => t));
-			foreach (long id in new long[] { 201, 202 })
-			{
-				DataRow mail = mQueue.Mail(id);
-				Assert.Equal("READ", mail["LAST_STATUS"]);
-				Assert.Equal(0m, mail["SENDATTEMPT_CNT"]);
-				Assert.True((DateTime)mail["LAST_SENDATTEMPT"] > DateTime.Now.AddMinutes(-1));
-			}
+			DataRow mail = mQueue.Mail(201);
+			Assert.Equal("READ", mail["LAST_STATUS"]);
+			Assert.Equal(0m, mail["SENDATTEMPT_CNT"]);
+			Assert.True((DateTime)mail["LAST_SENDATTEMPT"] > DateTime.Now.AddMinutes(-1));
+			mail = mQueue.Mail(202);
+			Assert.Equal("ERROR", mail["LAST_STATUS"]);
+			Assert.Equal(1m, mail["SENDATTEMPT_CNT"]);
+			Assert.Equal("ERROR", mQueue.Select("SELECT SEND_STATUS FROM MAIL_SENDATTEMPT WHERE ID_MAIL = @ID", 202).Rows[0][0]);
 		}
 
 		[Fact]
