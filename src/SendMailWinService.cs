@@ -224,7 +224,7 @@ namespace NORSATIX.Isor.SendMail.WinService
 		
 		protected void ServiceMain()
 		{
-			Boolean bFalse = false;
+			Boolean bShutDown = false;
 
 			// Another ten-second pause before the first wait, on top of the one in OnStart.
 			Thread.Sleep(10000);
@@ -237,9 +237,9 @@ namespace NORSATIX.Isor.SendMail.WinService
 				{
 					// Waits the full delay before each batch and returns true as soon as shutdown
 					// is signalled, ending the loop.
-					bFalse = mShutDownEvent.WaitOne(mDelay, true);
+					bShutDown = mShutDownEvent.WaitOne(mDelay, true);
 
-					if (bFalse) 
+					if (bShutDown) 
 					{
 						break;
 					}
